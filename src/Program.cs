@@ -4,7 +4,6 @@
  */
 using System;
 using System.Windows.Forms;
-using Microsoft.Win32;
 
 namespace UiDornelor
 {
