@@ -114,8 +114,7 @@ namespace UiDornelor
                 openBtn.Anchor = AnchorStyles.Top | AnchorStyles.Right;
                 // Each button's handler captures this row's site, so clicking it opens that row's
                 // URL.
-                var target = s;
-                openBtn.Click += (sender, ev) => Open(target.Url);
+                openBtn.Click += (sender, ev) => Open(s.Url);
 
                 row.Controls.Add(siteName);
                 row.Controls.Add(siteUrl);
@@ -165,8 +164,7 @@ namespace UiDornelor
 
         static Panel MakeCard(int x, int y, int w, int h)
         {
-            var p = new Panel { Location = new Point(x, y), Size = new Size(w, h), BackColor = Card };
-            return p;
+            return new Panel { Location = new Point(x, y), Size = new Size(w, h), BackColor = Card };
         }
 
         static Button MakeButton(string text, bool primary)
